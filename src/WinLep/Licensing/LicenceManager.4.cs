@@ -1,0 +1,7 @@
+namespace WinLep.Licensing
+{
+	partial class LicenceManager
+	{
+		public LicenceManager() { }
+	}
+}

@@ -1,0 +1,14 @@
+namespace WinLep.Licensing
+{
+	partial class LicenceManager
+	{
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public static bool IsLicensed()
+		{
+			lock (syncRoot)
+			{
+				return licenceState == LicenceState.Valid;
+			}
+		}
+	}
+}
