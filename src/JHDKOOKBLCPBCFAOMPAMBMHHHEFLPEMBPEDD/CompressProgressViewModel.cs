@@ -1,6 +1,9 @@
 using System;
 using GalaSoft.MvvmLight;
-using IFILCKNFNOFKLCOOLIGGBALHPALNNFLKFKLC;
+using LeptonUI;
+using LeptonUI.Runtime;
+using WinLep;
+using WinLep.Common;
 using LeptonUI.ViewModel;
 
 namespace JHDKOOKBLCPBCFAOMPAMBMHHHEFLPEMBPEDD
@@ -9,18 +12,18 @@ namespace JHDKOOKBLCPBCFAOMPAMBMHHHEFLPEMBPEDD
     {
 
         private WindowsConfigCompressViewModel configViewModel;
-        private OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.DCKKJENMPKNPBDLAJPIPJFLMHPAMJPJGPFNL compressor;
+        private FileConverter compressor;
         private DateTime startTime;
 
-        public event OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.GJJGHPJJKGOPHGDHDPMEMCMKHOBLOBGKHFPB OperationFinished;
+        public event CallbackEvents OperationFinished;
 
         public CompressProgressViewModel(WindowsConfigCompressViewModel viewModel)
         {
-            KAHLFFCLNBDHOOEMBMNJCPIJCAIPEHGLJFJF.APNHFGCNKACPCKFEFBLGJIAAEJGPCNOEIIFK();
+            Bootstrap.Initialize();
 
             // Every display field starts empty, so bindings show blanks until the first progress
             // event.
-            CurrentFile = OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.IMCAGELOAGMPCNFHFEOAOHANHPBBKCLOHKBG("");
+            CurrentFile = Helpers.GetResourceString("");
             Progress = "";
             IntProgress = "";
             Ratio = "";
@@ -115,9 +118,9 @@ namespace JHDKOOKBLCPBCFAOMPAMBMHHHEFLPEMBPEDD
         public string OperationType {
             get {
                 if (!configViewModel.OperationIsCompress)
-                    return OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.IMCAGELOAGMPCNFHFEOAOHANHPBBKCLOHKBG("Decompression");
+                    return Helpers.GetResourceString("Decompression");
                 else
-                    return OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.IMCAGELOAGMPCNFHFEOAOHANHPBBKCLOHKBG("Compression ");
+                    return Helpers.GetResourceString("Compression ");
             }
         }
 
@@ -128,55 +131,55 @@ namespace JHDKOOKBLCPBCFAOMPAMBMHHHEFLPEMBPEDD
 
             // Each Start creates a new instance, and Abort acts on the latest one, so Start must
             // run before Abort.
-            compressor = new OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.DCKKJENMPKNPBDLAJPIPJFLMHPAMJPJGPFNL();
+            compressor = new FileConverter();
 
             // Handlers are attached before the operation starts, so events raised during the start
             // call itself still arrive.
-            compressor.JHBOCMGKPKCFGBGCDLAMBKGDJIDBGAFKJLFN += progchanged;
-            compressor.NCHHPBHIEFPDJGDKLKMHKBPPPHICGEEJJMNB += donecompress;
+            compressor.Progress += progchanged;
+            compressor.Finished += donecompress;
 
             if (configViewModel.OperationIsCompress)
             {
-                compressor.FHOIGDFJHBGJELGDKAAJMHMAGMMFCADIPOJI(configViewModel.SourceFolder, configViewModel.CompressSubFolders, configViewModel.DeleteSource, configViewModel.TargetFolder);
+                compressor.CompressAsync(configViewModel.SourceFolder, configViewModel.CompressSubFolders, configViewModel.DeleteSource, configViewModel.TargetFolder);
             }
             else
             {
-                compressor.JLICGCKBAFBHLJFLLADLFIIGLABJHCJDEJPC(configViewModel.SourceFolder, configViewModel.CompressSubFolders, configViewModel.DeleteSource, configViewModel.TargetFolder);
+                compressor.DecompressAsync(configViewModel.SourceFolder, configViewModel.CompressSubFolders, configViewModel.DeleteSource, configViewModel.TargetFolder);
             }
         }
 
-        void donecompress(OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.KIKDFJNAGNMGCHAPGNMLAEKDLABKIGFJIJLA e)
+        void donecompress(FinishedInfo e)
         {
             string rp;
             if (e.Success)
             {
-                // A successful run whose CurrentPositionTarget is zero gets the zip-file wording
+                // A successful run whose FileCount is zero gets the zip-file wording
                 // in either direction.
-                if (e.OMCBKOPAODCLNPKPNGHBDIHPNKIGFOLBADCE.CurrentPositionTarget == 0)
+                if (e.Progress.FileCount == 0)
                 {
                     if (configViewModel.OperationIsCompress)
-                        rp = OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.IMCAGELOAGMPCNFHFEOAOHANHPBBKCLOHKBG("Compression (decompress zip-file) successfully completed.");
+                        rp = Helpers.GetResourceString("Compression (decompress zip-file) successfully completed.");
                     else
-                        rp = OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.IMCAGELOAGMPCNFHFEOAOHANHPBBKCLOHKBG("Decompression (unpack the target file to its subfolder) successfully completed.");
+                        rp = Helpers.GetResourceString("Decompression (unpack the target file to its subfolder) successfully completed.");
                 }
                 else
                 {
                     if (configViewModel.OperationIsCompress)
-                        rp = OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.IMCAGELOAGMPCNFHFEOAOHANHPBBKCLOHKBG("Compression successfully completed.");
+                        rp = Helpers.GetResourceString("Compression successfully completed.");
                     else
-                        rp = OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.IMCAGELOAGMPCNFHFEOAOHANHPBBKCLOHKBG("Decompression successfully completed.");
+                        rp = Helpers.GetResourceString("Decompression successfully completed.");
                 }
-                OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.ShowMessage(rp, "", false, false, null);
+                Helpers.ShowMessage(rp, "", false, false, null);
             }
             else
             {
                 if (configViewModel.OperationIsCompress)
-                    rp = OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.IMCAGELOAGMPCNFHFEOAOHANHPBBKCLOHKBG("Compression aborted, the destination drive could have been full.") + ": ";
+                    rp = Helpers.GetResourceString("Compression aborted, the destination drive could have been full.") + ": ";
                 else
-                    rp = OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.IMCAGELOAGMPCNFHFEOAOHANHPBBKCLOHKBG("Decompression aborted, please check the input and (if selecting a zip file) make sure the target folder is accessible/writeable/leptonized.") + ": ";
-                // The failure message ends with CurrentPositionSource after the colon.
-                rp += e.CurrentPositionSource;
-                OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.ShowMessage(rp, "", false, true, null);
+                    rp = Helpers.GetResourceString("Decompression aborted, please check the input and (if selecting a zip file) make sure the target folder is accessible/writeable/leptonized.") + ": ";
+                // The failure message ends with Message after the colon.
+                rp += e.Message;
+                Helpers.ShowMessage(rp, "", false, true, null);
             }
             // Raised after the message on both success and failure. The null check covers the case
             // with no subscriber.
@@ -184,33 +187,33 @@ namespace JHDKOOKBLCPBCFAOMPAMBMHHHEFLPEMBPEDD
                 OperationFinished(this);
         }
 
-        void progchanged(OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.CGMALJJKCBKFDLPFANIEJHFHBMHJELGKPMKE e)
+        void progchanged(ProgressInfo e)
         {
-            CurrentFile = e.SourceFileName;
+            CurrentFile = e.CurrentFile;
             // Position and target are joined with a bar, e.g. "3 | 10".
-            Progress = e.CurrentPosition.ToString() + " | " + e.CurrentPositionTarget.ToString();
+            Progress = e.ProcessedCount.ToString() + " | " + e.FileCount.ToString();
 
             float r;
 
             // With no source bytes yet the ratio shows 0.0% instead of an infinite or NaN value
             // from float division.
-            if (e.SourceSize > 0)
-                r = (((float)e.TargetSize / (float)e.SourceSize) * 100.0f);
+            if (e.ProcessedSize > 0)
+                r = (((float)e.ResultSize / (float)e.ProcessedSize) * 100.0f);
             else
                 r = 0;
-            Compressed = OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.IMCAGELOAGMPCNFHFEOAOHANHPBBKCLOHKBG("Compressed") + ": " + OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.AEOCCMAHHPJJPPHOCMHHFOABPJINMKFIBPGN(e.TargetSize);
-            Uncompressed = OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.IMCAGELOAGMPCNFHFEOAOHANHPBBKCLOHKBG("Uncompressed") + ": " + OLEOLBNHCCDDELIAAJIGIHEGEBNNKABMCOEE.LOBMDNPEIHNELMNAJEKLLILPNNECEJPNLECG.AEOCCMAHHPJJPPHOCMHHFOABPJINMKFIBPGN(e.SourceSize);
+            Compressed = Helpers.GetResourceString("Compressed") + ": " + Helpers.FormatSize(e.ResultSize);
+            Uncompressed = Helpers.GetResourceString("Uncompressed") + ": " + Helpers.FormatSize(e.ProcessedSize);
 
             Ratio = r.ToString("F1") + "%";
 
             // Percent of the whole run by bytes: 250 of 1000 gives "25". The int cast truncates,
             // so 99.9 shows as 99.
-            IntProgress = ((int)(((float)e.SourceSize / (float)e.TotalSourceSize) * 100)).ToString();
+            IntProgress = ((int)(((float)e.ProcessedSize / (float)e.TotalSize) * 100)).ToString();
      
             TimeSpan ts = DateTime.Now - startTime;
             // Remaining time scales elapsed time by bytes left over bytes done: 30 s elapsed with
             // 250 of 1000 bytes done gives 750 * 30000 / 250 = 90000 ms, shown as 00:01:30.
-            TimeSpan result = new TimeSpan(0, 0, 0, 0, (int)(((e.TotalSourceSize - e.SourceSize) * ts.TotalMilliseconds) / (e.SourceSize)));
+            TimeSpan result = new TimeSpan(0, 0, 0, 0, (int)(((e.TotalSize - e.ProcessedSize) * ts.TotalMilliseconds) / (e.ProcessedSize)));
             // Milliseconds are dropped, so the display changes at most once per second and any
             // estimate under one second counts as zero below.
             TimeSpan ts2 = new TimeSpan(result.Days, result.Hours, result.Minutes, result.Seconds, 0);
@@ -224,7 +227,7 @@ namespace JHDKOOKBLCPBCFAOMPAMBMHHHEFLPEMBPEDD
 
         public void Abort()
         {
-            compressor.IOBBCPDPCBKNNBDKIHGDMNMEEBNCEGNOPFFB();
+            compressor.Cancel();
         }
 
     }

@@ -6,22 +6,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using GalaSoft.MvvmLight.Threading;
-using LeptonTrayDLLEncryption;
-using LeptonUI.Languages;
+using LeptonUI.Strings;
+using WinLep.Common;
 
-using LeptonAuthenticateUser;
 
-using LeptonManager;
-using LeptonManager.Classes;
-using LeptonManager.Encryption;
 
-using LeptonShared;
-using LeptonShared.Utilities;
-using LeptonShared.WPFCommon;
-using LeptonUI.Classes;
-using LeptonUI.Loading;
 using LeptonUI.ViewModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace LeptonUI
 {
@@ -30,7 +21,7 @@ namespace LeptonUI
     /// </summary>
     public partial class App : Application
     {
-        private static readonly SingleInstanceApp _singleInstanceApp;
+        private static readonly SingleInstance _singleInstanceApp;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         static App()
@@ -38,7 +29,7 @@ namespace LeptonUI
             // Every copy must build the same GUID, or the first-instance check will not see the
             // running copy.
             _singleInstanceApp =
-                new SingleInstanceApp(new Guid(LicenseEncryption.DecryptString(5596)));
+                new SingleInstance(new Guid(StringTable.Get(5596)));
             // Runs on the thread creating App, so the dispatcher captured is the UI thread's.
             DispatcherHelper.Initialize();
         }
@@ -52,7 +43,7 @@ namespace LeptonUI
             if (_singleInstanceApp.IsFirstInstance())
             {
                 //Raised from single instance, show popup on next instance
-                _singleInstanceApp.InstanceMessageReceived += instance_MessageReceived;
+                _singleInstanceApp.MessageReceived += instance_MessageReceived;
                 // Subscribed before listening starts so an early message from a second launch is
                 // not missed.
                 _singleInstanceApp.StartListening();
@@ -67,7 +58,7 @@ namespace LeptonUI
                 }
 
                 // Only the first argument is forwarded; with none, an empty string is sent.
-                _singleInstanceApp.SignalFirstInstance(instanceMessage);
+                _singleInstanceApp.SendMessage(instanceMessage);
 
                 //Close application if a single instance is already open
                 Environment.Exit(0);
@@ -75,13 +66,13 @@ namespace LeptonUI
                 return;
             }
 
-            Logger.Write(LicenseEncryption.DecryptString(1634));
+            Console.WriteLine(StringTable.Get(1634));
 
             //Setup WPF dependancies
             LoadResourceDictionaries();
             var mainWindow = new MainWindow();
             mainWindow.Show();
-            mainWindow.HandleArguments(e.Args);
+            mainWindow.OpenFromCommandLine(e.Args);
 
 
         }
@@ -96,13 +87,13 @@ namespace LeptonUI
             string culture = Thread.CurrentThread.CurrentCulture.ToString();
             // Exact culture-name match; any other culture, even a related one, gets the other
             // dictionary.
-            if (culture == LicenseEncryption.DecryptString(5672))
+            if (culture == StringTable.Get(5672))
             {
-                languageResources.Source = new Uri(path + LicenseEncryption.DecryptString(5686));
+                languageResources.Source = new Uri(path + StringTable.Get(5686));
             }
             else
             {
-                languageResources.Source = new Uri(path + LicenseEncryption.DecryptString(5746));
+                languageResources.Source = new Uri(path + StringTable.Get(5746));
             }
 
             Resources.MergedDictionaries.Add(languageResources);
@@ -114,7 +105,7 @@ namespace LeptonUI
             // the view model is touched only on the UI thread, and the listener does not wait for
             // it.
             new Task(() => Current.Dispatcher.Invoke(
-                     new Action(() => ServiceLocator.Current.GetInstance<MainViewModel>().HandleArguments(e.Data)))).Start();
+                     new Action(() => ServiceLocator.Current.GetInstance<MainViewModel>().OpenLEPFile(e.Data)))).Start();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -127,7 +118,7 @@ namespace LeptonUI
 
             try
             {
-                string appStartupPath = Path.Combine(Path.GetTempPath(), LicenseEncryption.DecryptString(1706));
+                string appStartupPath = Path.Combine(Path.GetTempPath(), StringTable.Get(1706));
                 if (Directory.Exists(appStartupPath))
                 {
                     // Deletes recursively; any failure is swallowed so exit still completes.

@@ -4,9 +4,10 @@ using System.Windows;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight.Threading;
 using MahApps.Metro.Controls;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System;
-using LeptonUI.Common;
+using WinLep.Common;
+using WinLep.Licensing;
 using LeptonUI.Properties;
 using LeptonUI.View;
 using LeptonUI.Views;
@@ -31,10 +32,10 @@ namespace LeptonUI
 
             //打开窗体后，开始检查License失效
             ThreadPool.QueueUserWorkItem(
-                unused => GlobalProperty.CheckLicense());
+                unused => LicenceManager.RefreshLicenceState());
 
             //事件回调
-            GlobalProperty.PasswordChanged += GlobalProperty_PasswordChanged;
+            LicenceManager.LicenceStateChanged += LicenceManager_LicenceStateChanged;
         }
 
         /// <summary>
@@ -57,7 +58,7 @@ namespace LeptonUI
             _errorCount = 0;
 
             // Registered users never see the prompt.
-            if (GlobalProperty.IsRegistered())
+            if (LicenceManager.IsLicensed())
             {
                 return;
             }
@@ -106,7 +107,7 @@ namespace LeptonUI
             if (args != null
                 && args.Length > 0)
             {
-                ServiceLocator.Current.GetInstance<ViewModel.MainViewModel>().OpenFromCommandLine(args[0]);
+                ServiceLocator.Current.GetInstance<ViewModel.MainViewModel>().OpenLEPFile(args[0]);
             }
         }
 
@@ -121,8 +122,8 @@ namespace LeptonUI
                 compressInfo.SourceFolder = fileName;
                 compressInfo.TargetFolder = Path.GetDirectoryName(fileName);
                 // Compress and Uncompress share this handler. The extension decides the operation,
-                // not the button: .pdf in any case compresses, anything else uncompresses.
-                if (Path.GetExtension(fileName).ToLower() == ".pdf")
+                // not the button: .jpg in any case compresses, anything else uncompresses.
+                if (Path.GetExtension(fileName).ToLower() == ".jpg")
                 {
                     compressInfo.OperationIsCompress = true;
                 }
@@ -269,8 +270,8 @@ namespace LeptonUI
         {
             var dlg = new Microsoft.Win32.OpenFileDialog
                           {
-                              Filter = "PDF files|*.pdf|Check Files|*.cml",
-                              Title = Utility.GetString("OpenLabel")
+                              Filter = "JPG files|*.jpg|LEP files|*.lep",
+                              Title = Helpers.GetResourceString("OpenLabel")
                           };
 
             if (dlg.ShowDialog() == true)
@@ -303,9 +304,9 @@ namespace LeptonUI
         //购买
         private void MenuBuy_OnClick(object sender, RoutedEventArgs e)
         {
-            if (GlobalProperty.IsRegistered())
+            if (LicenceManager.IsLicensed())
             {
-                Utility.ShowMessage("" + GlobalProperty.RegisteredUser, "Confirm_Label", false, false, this);
+                Helpers.ShowMessage("" + LicenceManager.LicensedTo, "Confirm_Label", false, false, this);
                 return;
             }
 
@@ -315,7 +316,7 @@ namespace LeptonUI
         //支持拖放
         private void Window_DragOver(object sender, DragEventArgs e)
         {
-            // Copy is shown only if every dropped file is .pdf or .cml. The first other extension
+            // Copy is shown only if every dropped file is .jpg or .lep. The first other extension
             // refuses the whole drop.
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
@@ -326,7 +327,7 @@ namespace LeptonUI
                     foreach (var file in files)
                     {
                         var ext = Path.GetExtension(file).ToLower();
-                        if (ext == ".pdf" || ext == ".cml")
+                        if (ext == ".jpg" || ext == ".lep")
                         {
                             e.Effects = DragDropEffects.Copy;
                         }
@@ -352,12 +353,12 @@ namespace LeptonUI
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
-                // Opens each .pdf or .cml file in drop order and skips the rest. Each opened file
+                // Opens each .jpg or .lep file in drop order and skips the rest. Each opened file
                 // counts once toward DoError.
                 foreach (var file in e.Data.GetData(DataFormats.FileDrop) as string[])
                 {
                     var ext = Path.GetExtension(file).ToLower();
-                    if (ext == ".pdf" || ext == ".cml")
+                    if (ext == ".jpg" || ext == ".lep")
                     {
                         var t = ServiceLocator.Current.GetInstance<ViewModel.MainViewModel>();
                         t.OpenFile(file);
@@ -388,7 +389,7 @@ namespace LeptonUI
             try
             {
                 _wc.DownloadStringCompleted += CompleteDownloadString;
-                _wc.DownloadStringAsync(new Uri(Utility.Verifcation()));
+                _wc.DownloadStringAsync(new Uri(Settings.Default.UpdateUrl));
             }
             catch
             {
@@ -415,14 +416,14 @@ namespace LeptonUI
             // link.
             if (results[0] != "1")
             {
-                var txt = Utility.GetString("About_NewVersion");
+                var txt = Helpers.GetResourceString("About_NewVersion");
                 // The download began on a pool thread, so this handler may not run on the UI
                 // thread.
                 DispatcherHelper.CheckBeginInvokeOnUI(
                     () =>
                         {
                             Uri target;
-                            if (Utility.ShowMessage(txt, "Confirm_Label", true, false, this)
+                            if (Helpers.ShowMessage(txt, "Confirm_Label", true, false, this)
                                 && Uri.TryCreate(results[0], UriKind.Absolute, out target)
                                 && (target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps))
                             {
@@ -480,12 +481,12 @@ namespace LeptonUI
             SetPlacement(Settings.Default.MainWindowPlacement);
         }
 
-        private void GlobalProperty_PasswordChanged()
+        private void LicenceManager_LicenceStateChanged()
         {
             var model = ServiceLocator.Current.GetInstance<ViewModel.MainViewModel>();
-            if (!GlobalProperty.IsRegistered())
+            if (!LicenceManager.IsLicensed())
             {
-                model.RegisteredInfo = "" + Utility.GetString("") + "";
+                model.RegisteredInfo = "" + Helpers.GetResourceString("") + "";
                 return;
             }
 

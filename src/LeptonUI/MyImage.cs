@@ -2,9 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Media.Imaging;
-using StringEncryption;
-using RuntimeProtection;
-using ImageConversion;
+using LeptonUI.Strings;
+using LeptonUI.Runtime;
+using WinLep;
 using System.Runtime.CompilerServices;
 
 
@@ -19,7 +19,7 @@ namespace LeptonUI
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public MyImage(string a)
 		{
-			Guard.Initialize();
+			Bootstrap.Initialize();
 			originalFile = a;
 		}
 		public string OriginalFile
@@ -40,16 +40,16 @@ namespace LeptonUI
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				if (originalFile.EndsWith(StringDecryptor.Decrypt(1820), StringComparison.InvariantCultureIgnoreCase))
+				if (originalFile.EndsWith(StringTable.Get(1820), StringComparison.InvariantCultureIgnoreCase))
 				{
 					string jpgFile;
-					if (File.Exists(RawConverter.GetJpgPath(originalFile)))
+					if (File.Exists(FileConverter.GetTempFilePath(originalFile)))
 					{
-						jpgFile = RawConverter.GetJpgPath(originalFile);
+						jpgFile = FileConverter.GetTempFilePath(originalFile);
 					}
 					else
 					{
-						jpgFile = RawConverter.ConvertToJpg(originalFile);
+						jpgFile = FileConverter.DecompressToTempFile(originalFile);
 					}
 					return jpgFile;
 				}
@@ -80,7 +80,7 @@ namespace LeptonUI
 			{
 				// DelayCreation reads only the first frame's metadata. A missing orientation value
 				// keeps 1, which gets no rotation.
-				object orientationValue = (BitmapDecoder.Create(new Uri(path), BitmapCreateOptions.DelayCreation, BitmapCacheOption.Default).Frames[0].Metadata as BitmapMetadata).GetQuery(StringDecryptor.Decrypt(1832));
+				object orientationValue = (BitmapDecoder.Create(new Uri(path), BitmapCreateOptions.DelayCreation, BitmapCacheOption.Default).Frames[0].Metadata as BitmapMetadata).GetQuery(StringTable.Get(1832));
 				int orientation = 1;
 				if (orientationValue != null)
 				{
@@ -101,7 +101,7 @@ namespace LeptonUI
 				// The cache is updated only after a successful load.
 				cachedBitmap = bitmapImage;
 				cachedPath = path;
-				Console.WriteLine(StringDecryptor.Decrypt(1886), stopwatch.Elapsed);
+				Console.WriteLine(StringTable.Get(1886), stopwatch.Elapsed);
 				return bitmapImage;
 			}
 			catch

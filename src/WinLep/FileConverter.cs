@@ -4,6 +4,9 @@ using System.Text;
 using System.Threading;
 using System.Diagnostics;
 using System.Windows.Forms;
+using LeptonUI.Runtime;
+using LeptonUI.Strings;
+using WinLep.Common;
 
 namespace WinLep
 {
@@ -22,22 +25,22 @@ namespace WinLep
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public FileConverter()
         {
-            RuntimeInit.Loader.Initialize();
+            Bootstrap.Initialize();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static long CompressFile(string sourcePath, string targetPath = null)
         {
             if (string.IsNullOrEmpty(targetPath))
-                targetPath = System.IO.Path.ChangeExtension(sourcePath, Protection.Runtime.GetString(1634));
+                targetPath = System.IO.Path.ChangeExtension(sourcePath, StringTable.Get(1634));
             var sourceInfo = new System.IO.FileInfo(sourcePath);
             // Captured before the tool runs so the output can carry the source's modification
             // time.
             var lastWriteTime = sourceInfo.LastWriteTimeUtc;
-            var toolPath = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, Protection.Runtime.GetString(1644));
+            var toolPath = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, StringTable.Get(1644));
             var process = new System.Diagnostics.Process();
             process.StartInfo.FileName = toolPath;
-            process.StartInfo.Arguments = Protection.Runtime.GetString(1668) + sourcePath + Protection.Runtime.GetString(1674) + targetPath + Protection.Runtime.GetString(1668);
+            process.StartInfo.Arguments = StringTable.Get(1668) + sourcePath + StringTable.Get(1674) + targetPath + StringTable.Get(1668);
             process.StartInfo.WorkingDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
             process.EnableRaisingEvents = false;
             process.StartInfo.UseShellExecute = false;
@@ -86,13 +89,13 @@ namespace WinLep
         internal static long DecompressFile(string sourcePath, string targetPath = null)
         {
             if (string.IsNullOrEmpty(targetPath))
-                targetPath = System.IO.Path.ChangeExtension(sourcePath, Protection.Runtime.GetString(1684));
+                targetPath = System.IO.Path.ChangeExtension(sourcePath, StringTable.Get(1684));
             var sourceInfo = new System.IO.FileInfo(sourcePath);
             var lastWriteTime = sourceInfo.LastWriteTimeUtc;
-            var toolPath = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, Protection.Runtime.GetString(1644));
+            var toolPath = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, StringTable.Get(1644));
             var process = new System.Diagnostics.Process();
             process.StartInfo.FileName = toolPath;
-            process.StartInfo.Arguments = Protection.Runtime.GetString(1668) + sourcePath + Protection.Runtime.GetString(1674) + targetPath + Protection.Runtime.GetString(1668);
+            process.StartInfo.Arguments = StringTable.Get(1668) + sourcePath + StringTable.Get(1674) + targetPath + StringTable.Get(1668);
             process.StartInfo.WorkingDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
             process.EnableRaisingEvents = false;
             process.StartInfo.UseShellExecute = false;
@@ -125,7 +128,7 @@ namespace WinLep
         {
             byte[] result = null;
             // A GUID name keeps concurrent calls from sharing one temp file.
-            var tempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString() + Protection.Runtime.GetString(1694));
+            var tempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString() + StringTable.Get(1694));
             var length = DecompressFile(sourcePath, tempPath);
             // Returns null when decompression produced nothing.
             if (length > 0)
@@ -139,15 +142,15 @@ namespace WinLep
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static string GetTempFilePath(string sourcePath)
         {
-            string name = FileUtils.GetUniqueName(sourcePath);
+            string name = Helpers.Md5Hash(sourcePath);
             // All such temp files share one subfolder of the system temp path, created on first
             // use.
-            var tempFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Protection.Runtime.GetString(1706));
+            var tempFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), StringTable.Get(1706));
             if (!System.IO.Directory.Exists(tempFolder))
             {
                 System.IO.Directory.CreateDirectory(tempFolder);
             }
-            return System.IO.Path.Combine(tempFolder, name + Protection.Runtime.GetString(1694));
+            return System.IO.Path.Combine(tempFolder, name + StringTable.Get(1694));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -180,7 +183,7 @@ namespace WinLep
         private void ProcessFiles(bool compress, string folder, bool subfolders, bool deleteOriginal, string targetFolder)
         {
             // This exit raises no Finished event.
-            if (Protection.Runtime.Check(16))
+            if (StringTable.GetFlag(16))
             {
                 return;
             }
@@ -193,13 +196,13 @@ namespace WinLep
             System.IO.File.GetAttributes(folder);
             string[] files;
             // A single file path is processed on its own, without a folder search.
-            if (FileUtils.IsFile(folder))
+            if (Helpers.IsFile(folder))
             {
                 files = new string[] { folder };
             }
             else
             {
-                files = System.IO.Directory.GetFiles(folder, compress ? Protection.Runtime.GetString(1736) : Protection.Runtime.GetString(1722), subfolders ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly);
+                files = System.IO.Directory.GetFiles(folder, compress ? StringTable.Get(1736) : StringTable.Get(1722), subfolders ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly);
             }
             progress.FileCount = files.Length;
             progress.TotalSize = 0;
@@ -227,7 +230,7 @@ namespace WinLep
                 if (subfolders)
                 {
                     // Keeps the subfolder layout under targetFolder.
-                    string relativePath = FileUtils.GetRelativePath(folder, file);
+                    string relativePath = Helpers.GetRelativePath(folder, file);
                     targetPath = System.IO.Path.Combine(targetFolder, relativePath);
                 }
                 else
@@ -244,19 +247,19 @@ namespace WinLep
                     catch
                     {
                         // One folder that cannot be created aborts the whole remaining batch.
-                        if (Finished != null) Finished(new FinishedInfo() { Success = (false), Message = (Protection.Runtime.GetString(1750) + targetDirectory), Progress = progress });
+                        if (Finished != null) Finished(new FinishedInfo() { Success = (false), Message = (StringTable.Get(1750) + targetDirectory), Progress = progress });
                         return;
                     }
                 }
                 long resultLength;
                 if (compress)
                 {
-                    targetPath = System.IO.Path.ChangeExtension(targetPath, Protection.Runtime.GetString(1634));
+                    targetPath = System.IO.Path.ChangeExtension(targetPath, StringTable.Get(1634));
                     resultLength = CompressFile(file, targetPath);
                 }
                 else
                 {
-                    targetPath = System.IO.Path.ChangeExtension(targetPath, Protection.Runtime.GetString(1684));
+                    targetPath = System.IO.Path.ChangeExtension(targetPath, StringTable.Get(1684));
                     resultLength = DecompressFile(file, targetPath);
                 }
                 // A failed file is recorded but does not stop the batch, and it still advances the

@@ -1,5 +1,6 @@
 using GalaSoft.MvvmLight;
-using LeptonUI.Utilities;
+using WinLep.Common;
+using WinLep.Licensing;
 
 namespace LeptonUI.About
 {
@@ -19,13 +20,13 @@ namespace LeptonUI.About
             {
                 // The licence holder is shown only when registered. Otherwise the localised
                 // "Unregistered" text is shown.
-                if (License.IsRegistered())
+                if (LicenceManager.IsLicensed())
                 {
-                    return License.RegisteredTo;
+                    return LicenceManager.LicensedTo;
                 }
                 else
                 {
-                    return Utils.GetText("Unregistered");
+                    return Helpers.GetResourceString("Unregistered");
                 }
 
             }

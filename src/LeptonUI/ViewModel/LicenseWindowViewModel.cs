@@ -7,10 +7,11 @@ using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
+using WinLep.Common;
 using GalaSoft.MvvmLight.Threading;
 using System.Windows.Threading;
-using LeptonUI.Licensing;
+using WinLep.Licensing;
+using LeptonUI.Properties;
 using LeptonUI.Runtime;
 using LeptonUI.Strings;
 
@@ -33,18 +34,18 @@ namespace LeptonUI.ViewModel
 		{
 			if (StringTable.GetFlag(88))
 			{
-				string result = LicenseManager.Activate(this.LicenseCode);
+				string result = LicenceManager.RequestLicence(this.LicenseCode);
 				if (result == StringTable.Get(3582))
 				{
 					// Activation can succeed for an already expired license; input is re-enabled
 					// so another code can be entered.
-					if (LicenseManager.ExpirationDate < DateTime.Now)
+					if (LicenceManager.ExpirationDate < DateTime.Now)
 					{
-						AppHelper.ShowMessage(AppHelper.Localize(StringTable.Get(7172), new object[] { LicenseManager.ExpirationDate.ToShortDateString() }), StringTable.Get(1706), false, false, null);
+						Helpers.ShowMessage(Helpers.GetResourceString(StringTable.Get(7172), new object[] { LicenceManager.ExpirationDate.ToShortDateString() }), StringTable.Get(1706), false, false, null);
 						this.IsActivating = false;
 						return;
 					}
-					AppHelper.ShowMessage(AppHelper.Localize(StringTable.Get(7204)), StringTable.Get(1706), false, false, null);
+					Helpers.ShowMessage(Helpers.GetResourceString(StringTable.Get(7204)), StringTable.Get(1706), false, false, null);
 					if (this.Activated != null)
 					{
 						this.Activated(this);
@@ -53,7 +54,7 @@ namespace LeptonUI.ViewModel
 				}
 				else
 				{
-					AppHelper.ShowMessage(result, StringTable.Get(1706), false, false, null);
+					Helpers.ShowMessage(result, StringTable.Get(1706), false, false, null);
 					this.IsActivating = false;
 				}
 			}
@@ -74,7 +75,7 @@ namespace LeptonUI.ViewModel
 		{
 			get
 			{
-				return AppHelper.GetBuyLicenseUrl();
+				return Settings.Default.BuyUrl;
 			}
 		}
 		private string licenseCode;

@@ -1,6 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Threading;
-using LeptonUI.Utilities;
+using WinLep.Common;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -178,7 +178,7 @@ namespace LeptonUI.ViewModel
         {
             // Only renames of a listed image matter. An image renamed to an invalid name is
             // removed; otherwise its path is updated.
-            if (Utils.CheckIfImageIsValid(e.OldFullPath))
+            if (Helpers.IsSupportedExtension(e.OldFullPath))
             {
                 // Watcher events arrive off the UI thread, and the bound collection must be
                 // changed on the UI thread.
@@ -188,7 +188,7 @@ namespace LeptonUI.ViewModel
                          if (e.ChangeType == WatcherChangeTypes.Renamed)
                          {
                              var picture = PictureGallery.First(image => image.OriginalFile == e.OldFullPath);
-                             if (Utils.CheckIfImageIsValid(e.FullPath))
+                             if (Helpers.IsSupportedExtension(e.FullPath))
                              {
                                  picture.OriginalFile = e.FullPath;
                              }
@@ -205,7 +205,7 @@ namespace LeptonUI.ViewModel
         {
             // Created and deleted files pass the same validity check, so other files never enter
             // or leave the gallery.
-            if (Utils.CheckIfImageIsValid(e.FullPath))
+            if (Helpers.IsSupportedExtension(e.FullPath))
             {
                 DispatcherHelper.CheckBeginInvokeOnUI(
                     () =>

@@ -13,6 +13,7 @@ using System.Windows;
 using System.Threading.Tasks;
 using System.Threading;
 using LeptonUI;
+using LeptonUI.Strings;
 using System.Globalization;
 
 namespace WinLep.Common

@@ -1,4 +1,5 @@
 using System.IO;
+using LeptonUI.Strings;
 
 namespace WinLep.Licensing
 {
@@ -9,8 +10,8 @@ namespace WinLep.Licensing
 		{
 			try
 			{
-				if (File.Exists(Path.Combine(GetDataDirectory(), ADLJGOKFHEFAOOPEAMPAFOKDFLLKJDEJNNJJ.CNKGKJINKEJCDLODCCKCMGOFEBKEBPANNJFN.JMMEDIMONPMIFBNHLPANNEDIELLIHHNLAHEF(1912))))
-					File.Delete(Path.Combine(GetDataDirectory(), ADLJGOKFHEFAOOPEAMPAFOKDFLLKJDEJNNJJ.CNKGKJINKEJCDLODCCKCMGOFEBKEBPANNJFN.JMMEDIMONPMIFBNHLPANNEDIELLIHHNLAHEF(1912)));
+				if (File.Exists(Path.Combine(GetDataDirectory(), StringTable.Get(1912))))
+					File.Delete(Path.Combine(GetDataDirectory(), StringTable.Get(1912)));
 			}
 			catch
 			{ }

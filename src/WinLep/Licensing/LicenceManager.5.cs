@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using LeptonUI.Strings;
 
 namespace WinLep.Licensing
 {
@@ -10,7 +11,7 @@ namespace WinLep.Licensing
 		{
 			string baseDir;
 
-			baseDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar + ADLJGOKFHEFAOOPEAMPAFOKDFLLKJDEJNNJJ.CNKGKJINKEJCDLODCCKCMGOFEBKEBPANNJFN.JMMEDIMONPMIFBNHLPANNEDIELLIHHNLAHEF(1706) + Path.DirectorySeparatorChar;
+			baseDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar + StringTable.Get(1706) + Path.DirectorySeparatorChar;
 			if (!Directory.Exists(baseDir))
 			{
 				Directory.CreateDirectory(baseDir);

@@ -1,0 +1,6 @@
+namespace LeptonUI
+{
+    public delegate void VoidEvent();
+
+    public delegate void CallbackEvents(object sender);
+}
