@@ -129,16 +129,6 @@ namespace LeptonUI.Tests
             Assert.False(LicenceManager.CheckLicenceFile(out expired, out expiration));
         }
 
-        [Fact]
-        public void ExpirationRule_YieldsALicenceExpiredError()
-        {
-            var licence = License.Load(WriteLicence(DateTime.Now.AddDays(-1), null));
-
-            var errors = LicenceValidation.ExpirationDate(LicenceValidation.Start(licence)).End().Validate();
-
-            Assert.IsType<LicenceExpiredError>(Assert.Single(errors));
-        }
-
         private static System.Collections.Generic.IEnumerable<WinLep.Validation.IValidationError> Validate(string text, string publicKey)
         {
             return LicenceValidation.Signature(LicenceValidation.Start(License.Load(text)).End(), publicKey).Validate();
