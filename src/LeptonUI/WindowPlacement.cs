@@ -27,9 +27,6 @@ namespace LeptonUI
     /// </summary>
     public static class WindowPlacement
     {
-        private const int SW_SHOWNORMAL = 1;
-        private const int SW_SHOWMINIMIZED = 2;
-
         private static readonly XmlSerializer serializer = new XmlSerializer(typeof(WINDOWPLACEMENT));
 
         [DllImport("user32.dll")]
@@ -39,8 +36,7 @@ namespace LeptonUI
         private static extern bool GetWindowPlacement(IntPtr hWnd, out WINDOWPLACEMENT lpwndpl);
 
         /// <summary>
-        /// An empty or unreadable text leaves the window where it is; a minimised window comes back
-        /// in its normal state.
+        /// An empty or unreadable text leaves the window where it is.
         /// </summary>
         public static void SetPlacement(IntPtr windowHandle, string placementXml)
         {
@@ -64,7 +60,6 @@ namespace LeptonUI
 
             placement.length = Marshal.SizeOf(typeof(WINDOWPLACEMENT));
             placement.flags = 0;
-            placement.showCmd = placement.showCmd == SW_SHOWMINIMIZED ? SW_SHOWNORMAL : placement.showCmd;
             SetWindowPlacement(windowHandle, ref placement);
         }
 
