@@ -7,6 +7,7 @@ using LeptonUI.ViewModel;
 using LeptonUI.Strings;
 using GalaSoft.MvvmLight.Threading;
 using System.Diagnostics;
+using System.Windows.Navigation;
 
 namespace LeptonUI.View
 {
@@ -18,6 +19,20 @@ namespace LeptonUI.View
         public LicenseWindow()
         {
             InitializeComponent();
+
+            // BuyUrl is empty by default: then the browser stays blank. Once the buy page has loaded,
+            // each later navigation goes through webBrowser1_BeforeNavigate.
+            Uri buyPage;
+            if (Uri.TryCreate(((LicenseWindowViewModel)this.DataContext).BuyLicenseUrl, UriKind.Absolute, out buyPage))
+            {
+                this.webBrowser1.LoadCompleted += (s, e) =>
+                {
+                    // Taken off first, so a second load does not hand each link over twice.
+                    this.webBrowser1.Navigating -= this.webBrowser1_Navigating;
+                    this.webBrowser1.Navigating += this.webBrowser1_Navigating;
+                };
+                this.webBrowser1.Navigate(buyPage);
+            }
 
             ((LicenseWindowViewModel)this.DataContext).Activated += this.OnActivated;
         }
@@ -64,6 +79,14 @@ namespace LeptonUI.View
             {
                 return;
             }
+        }
+
+        private void webBrowser1_Navigating(object sender, NavigatingCancelEventArgs e)
+        {
+            object postData = null;
+            bool cancel = false;
+            this.webBrowser1_BeforeNavigate(Convert.ToString(e.Uri), 0, null, ref postData, null, ref cancel);
+            e.Cancel = cancel;
         }
 
         private void buttonOK_Click(object sender, RoutedEventArgs e)
