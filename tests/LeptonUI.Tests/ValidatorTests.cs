@@ -12,7 +12,7 @@ namespace LeptonUI.Tests
         }
 
         [Fact]
-        public void Validate_RunsEachAppliedRuleOnceAndYieldsTheErrorsOfTheFailedOnes()
+        public void Validate_RunsEachAppliedRuleOnceAPassAndYieldsTheErrorsOfTheFailedOnes()
         {
             var checks = 0;
             var validator = new Validator(new Model());
@@ -35,8 +35,8 @@ namespace LeptonUI.Tests
             Assert.NotSame(expected, errors[0]);
             Assert.Same(expected, errors[1]);
             Assert.Equal(1, checks);
-            Assert.Empty(validator.Validate());
-            Assert.Equal(1, checks);
+            Assert.Equal(2, validator.Validate().Count());
+            Assert.Equal(2, checks);
         }
     }
 }

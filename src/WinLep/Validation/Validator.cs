@@ -48,10 +48,8 @@ namespace WinLep.Validation
         {
             CommitRule();
 
-            while (rules.Count > 0)
+            foreach (var rule in rules)
             {
-                var rule = rules.Dequeue();
-
                 // skip rules whose condition does not apply
                 if (rule.GetCondition() != null && !rule.GetCondition().Invoke(target))
                 {
