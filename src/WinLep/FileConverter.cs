@@ -48,9 +48,10 @@ namespace WinLep
             process.StartInfo.RedirectStandardOutput = true;
             process.StartInfo.RedirectStandardError = true;
             process.Start();
+            process.BeginOutputReadLine();
             var errorReader = process.StandardError;
-            // Stderr is read to its end before waiting, so the tool cannot stall on a full error
-            // pipe. Its lines are discarded.
+            // Stdout is drained in the background and stderr is read to its end before waiting,
+            // so the tool cannot stall on a full pipe. Their lines are discarded.
             do
             {
                 errorReader.ReadLine();
@@ -103,6 +104,7 @@ namespace WinLep
             process.StartInfo.RedirectStandardOutput = true;
             process.StartInfo.RedirectStandardError = true;
             process.Start();
+            process.BeginOutputReadLine();
             var errorReader = process.StandardError;
             do
             {
@@ -192,17 +194,25 @@ namespace WinLep
             ProgressInfo progress = new ProgressInfo();
             // Cleared per run so a cancel from an earlier run does not stop this one.
             cancelRequested = false;
-            // Throws before any progress is reported if the path does not exist.
-            System.IO.File.GetAttributes(folder);
             string[] files;
-            // A single file path is processed on its own, without a folder search.
-            if (Helpers.IsFile(folder))
+            try
             {
-                files = new string[] { folder };
+                System.IO.File.GetAttributes(folder);
+                // A single file path is processed on its own, without a folder search.
+                if (Helpers.IsFile(folder))
+                {
+                    files = new string[] { folder };
+                }
+                else
+                {
+                    files = System.IO.Directory.GetFiles(folder, compress ? StringTable.Get(1736) : StringTable.Get(1722), subfolders ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly);
+                }
             }
-            else
+            catch (System.Exception e)
             {
-                files = System.IO.Directory.GetFiles(folder, compress ? StringTable.Get(1736) : StringTable.Get(1722), subfolders ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly);
+                // A path that does not exist or cannot be read fails the run before any progress.
+                if (Finished != null) Finished(new FinishedInfo() { Success = (false), Message = e.Message, Progress = progress });
+                return;
             }
             progress.FileCount = files.Length;
             progress.TotalSize = 0;
@@ -271,7 +281,7 @@ namespace WinLep
                 }
                 var sourceInfo = new System.IO.FileInfo(file);
                 progress.ProcessedSize += sourceInfo.Length;
-                progress.ResultSize += resultLength;
+                progress.ResultSize += System.Math.Max(resultLength, 0);
                 progress.CurrentFile = file;
                 progress.ProcessedCount++;
                 if (Progress != null) Progress(progress);
