@@ -207,20 +207,22 @@ namespace JHDKOOKBLCPBCFAOMPAMBMHHHEFLPEMBPEDD
             Ratio = r.ToString("F1") + "%";
 
             // Percent of the whole run by bytes: 250 of 1000 gives "25". The int cast truncates,
-            // so 99.9 shows as 99.
-            IntProgress = ((int)(((float)e.ProcessedSize / (float)e.TotalSize) * 100)).ToString();
+            // so 99.9 shows as 99. A run with no source bytes shows 0.
+            IntProgress = (e.TotalSize > 0 ? (int)(((float)e.ProcessedSize / (float)e.TotalSize) * 100) : 0).ToString();
      
             TimeSpan ts = DateTime.Now - startTime;
             // Remaining time scales elapsed time by bytes left over bytes done: 30 s elapsed with
-            // 250 of 1000 bytes done gives 750 * 30000 / 250 = 90000 ms, shown as 00:01:30.
-            TimeSpan result = new TimeSpan(0, 0, 0, 0, (int)(((e.TotalSize - e.ProcessedSize) * ts.TotalMilliseconds) / (e.ProcessedSize)));
+            // 250 of 1000 bytes done gives 750 * 30000 / 250 = 90000 ms, shown as 00:01:30. With
+            // no bytes done yet there is no estimate.
+            TimeSpan result = e.ProcessedSize > 0 ? TimeSpan.FromMilliseconds(((e.TotalSize - e.ProcessedSize) * ts.TotalMilliseconds) / (e.ProcessedSize)) : TimeSpan.Zero;
             // Milliseconds are dropped, so the display changes at most once per second and any
             // estimate under one second counts as zero below.
             TimeSpan ts2 = new TimeSpan(result.Days, result.Hours, result.Minutes, result.Seconds, 0);
 
-            // A zero estimate clears the field rather than showing 00:00:00.
+            // A zero estimate clears the field rather than showing 00:00:00. Days lead as
+            // 1.02:00:00.
             if (ts2.TotalSeconds > 0)           
-                Estimated = ts2.ToString("hh\\:mm\\:ss");
+                Estimated = ts2.ToString("c");
                 else
                 Estimated = "";
         }

@@ -198,7 +198,12 @@ namespace LeptonUI
         private void OnSize(object sender, RoutedEventArgs e)
         {
             var m = GetMainPanel();
-            // Toggles between FitPage and ActualSize.
+            // Toggles between FitPage and ActualSize. With no page shown there is nothing to size.
+            if (m == null)
+            {
+                return;
+            }
+
             if (m.IsZoomMode_FitPage)
             {
                 m.ZoomMode = ZoomBoxPanel.eZoomMode.ActualSize;
@@ -250,18 +255,23 @@ namespace LeptonUI
 
         private void OnZoomIn(object sender, RoutedEventArgs e)
         {
-            GetMainPanel().IncreaseZoom();
+            GetMainPanel()?.IncreaseZoom();
         }
 
         private void OnZoomOut(object sender, RoutedEventArgs e)
         {
-            GetMainPanel().DecreaseZoom();
+            GetMainPanel()?.DecreaseZoom();
         }
 
         private void flipView1_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
         {
-            // Each newly shown page starts at FitPage.
-            GetMainPanel().ZoomMode = ZoomBoxPanel.eZoomMode.FitPage;
+            // Each newly shown page starts at FitPage; a page not laid out yet starts there anyway.
+            var m = GetMainPanel();
+            if (m != null)
+            {
+                m.ZoomMode = ZoomBoxPanel.eZoomMode.FitPage;
+            }
+
             DoError();
         }
 

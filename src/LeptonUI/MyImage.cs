@@ -78,9 +78,14 @@ namespace LeptonUI
 			stopwatch.Start();
 			try
 			{
-				// DelayCreation reads only the first frame's metadata. A missing orientation value
-				// keeps 1, which gets no rotation.
-				object orientationValue = (BitmapDecoder.Create(new Uri(path), BitmapCreateOptions.DelayCreation, BitmapCacheOption.Default).Frames[0].Metadata as BitmapMetadata).GetQuery(StringTable.Get(1832));
+				// DelayCreation reads only the first frame's metadata, from a stream closed right
+				// after, so the file isn't held open. A missing orientation value keeps 1, which gets
+				// no rotation.
+				object orientationValue;
+				using (var stream = File.OpenRead(path))
+				{
+					orientationValue = (BitmapDecoder.Create(stream, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None).Frames[0].Metadata as BitmapMetadata).GetQuery(StringTable.Get(1832));
+				}
 				int orientation = 1;
 				if (orientationValue != null)
 				{

@@ -243,9 +243,10 @@ namespace WinLep.Common
         public static bool RegisterFileAssociation(string extension)
         {
             RegistryKey key = null;
+            RegistryKey classesKey = null;
             try
             {
-                RegistryKey classesKey = Registry.CurrentUser.OpenSubKey(StringTable.Get(4234), true);
+                classesKey = Registry.CurrentUser.OpenSubKey(StringTable.Get(4234), true);
 
 
                 key = classesKey.CreateSubKey(StringTable.Get(4270) + extension);
@@ -292,6 +293,8 @@ namespace WinLep.Common
             {
                 if (key != null)
                     key.Close();
+                if (classesKey != null)
+                    classesKey.Close();
 
                 Console.WriteLine(StringTable.Get(4760));
                 // Keys written before the failure are left in place.
