@@ -1,6 +1,5 @@
 using System.Windows;
 using GalaSoft.MvvmLight.Threading;
-using JHDKOOKBLCPBCFAOMPAMBMHHHEFLPEMBPEDD;
 using LeptonUI.ViewModel;
 
 namespace LeptonUI.Views

@@ -1,12 +1,10 @@
 using System;
 using GalaSoft.MvvmLight;
-using LeptonUI;
 using LeptonUI.Runtime;
 using WinLep;
 using WinLep.Common;
-using LeptonUI.ViewModel;
 
-namespace JHDKOOKBLCPBCFAOMPAMBMHHHEFLPEMBPEDD
+namespace LeptonUI.ViewModel
 {
     class CompressProgressViewModel : ViewModelBase
     {
