@@ -133,8 +133,8 @@ namespace LeptonUI.ViewModel
 
             // Handlers are attached before the operation starts, so events raised during the start
             // call itself still arrive.
-            compressor.Progress += progchanged;
-            compressor.Finished += donecompress;
+            compressor.Progress += compressor_Progress;
+            compressor.Finished += compressor_Finished;
 
             if (configViewModel.OperationIsCompress)
             {
@@ -146,9 +146,9 @@ namespace LeptonUI.ViewModel
             }
         }
 
-        void donecompress(FinishedInfo e)
+        void compressor_Finished(FinishedInfo e)
         {
-            string rp;
+            string message;
             if (e.Success)
             {
                 // A successful run whose FileCount is zero gets the zip-file wording
@@ -156,28 +156,28 @@ namespace LeptonUI.ViewModel
                 if (e.Progress.FileCount == 0)
                 {
                     if (configViewModel.OperationIsCompress)
-                        rp = Helpers.GetResourceString("Compression (decompress zip-file) successfully completed.");
+                        message = Helpers.GetResourceString("Compression (decompress zip-file) successfully completed.");
                     else
-                        rp = Helpers.GetResourceString("Decompression (unpack the target file to its subfolder) successfully completed.");
+                        message = Helpers.GetResourceString("Decompression (unpack the target file to its subfolder) successfully completed.");
                 }
                 else
                 {
                     if (configViewModel.OperationIsCompress)
-                        rp = Helpers.GetResourceString("Compression successfully completed.");
+                        message = Helpers.GetResourceString("Compression successfully completed.");
                     else
-                        rp = Helpers.GetResourceString("Decompression successfully completed.");
+                        message = Helpers.GetResourceString("Decompression successfully completed.");
                 }
-                Helpers.ShowMessage(rp, "", false, false, null);
+                Helpers.ShowMessage(message, "", false, false, null);
             }
             else
             {
                 if (configViewModel.OperationIsCompress)
-                    rp = Helpers.GetResourceString("Compression aborted, the destination drive could have been full.") + ": ";
+                    message = Helpers.GetResourceString("Compression aborted, the destination drive could have been full.") + ": ";
                 else
-                    rp = Helpers.GetResourceString("Decompression aborted, please check the input and (if selecting a zip file) make sure the target folder is accessible/writeable/leptonized.") + ": ";
+                    message = Helpers.GetResourceString("Decompression aborted, please check the input and (if selecting a zip file) make sure the target folder is accessible/writeable/leptonized.") + ": ";
                 // The failure message ends with Message after the colon.
-                rp += e.Message;
-                Helpers.ShowMessage(rp, "", false, true, null);
+                message += e.Message;
+                Helpers.ShowMessage(message, "", false, true, null);
             }
             // Raised after the message on both success and failure. The null check covers the case
             // with no subscriber.
@@ -185,42 +185,42 @@ namespace LeptonUI.ViewModel
                 OperationFinished(this);
         }
 
-        void progchanged(ProgressInfo e)
+        void compressor_Progress(ProgressInfo e)
         {
             CurrentFile = e.CurrentFile;
             // Position and target are joined with a bar, e.g. "3 | 10".
-            Progress = e.ProcessedCount.ToString() + " | " + e.FileCount.ToString();
+            Progress = e.ProcessedCount + " | " + e.FileCount;
 
-            float r;
+            float ratioPercent;
 
             // With no source bytes yet the ratio shows 0.0% instead of an infinite or NaN value
             // from float division.
             if (e.ProcessedSize > 0)
-                r = (((float)e.ResultSize / (float)e.ProcessedSize) * 100.0f);
+                ratioPercent = (float)e.ResultSize / e.ProcessedSize * 100.0f;
             else
-                r = 0;
+                ratioPercent = 0;
             Compressed = Helpers.GetResourceString("Compressed") + ": " + Helpers.FormatSize(e.ResultSize);
             Uncompressed = Helpers.GetResourceString("Uncompressed") + ": " + Helpers.FormatSize(e.ProcessedSize);
 
-            Ratio = r.ToString("F1") + "%";
+            Ratio = ratioPercent.ToString("F1") + "%";
 
             // Percent of the whole run by bytes: 250 of 1000 gives "25". The int cast truncates,
             // so 99.9 shows as 99. A run with no source bytes shows 0.
-            IntProgress = (e.TotalSize > 0 ? (int)(((float)e.ProcessedSize / (float)e.TotalSize) * 100) : 0).ToString();
+            IntProgress = (e.TotalSize > 0 ? (int)((float)e.ProcessedSize / e.TotalSize * 100) : 0).ToString();
      
-            TimeSpan ts = DateTime.Now - startTime;
+            TimeSpan elapsed = DateTime.Now - startTime;
             // Remaining time scales elapsed time by bytes left over bytes done: 30 s elapsed with
             // 250 of 1000 bytes done gives 750 * 30000 / 250 = 90000 ms, shown as 00:01:30. With
             // no bytes done yet there is no estimate.
-            TimeSpan result = e.ProcessedSize > 0 ? TimeSpan.FromMilliseconds(((e.TotalSize - e.ProcessedSize) * ts.TotalMilliseconds) / (e.ProcessedSize)) : TimeSpan.Zero;
+            TimeSpan remaining = e.ProcessedSize > 0 ? TimeSpan.FromMilliseconds(((e.TotalSize - e.ProcessedSize) * elapsed.TotalMilliseconds) / e.ProcessedSize) : TimeSpan.Zero;
             // Milliseconds are dropped, so the display changes at most once per second and any
             // estimate under one second counts as zero below.
-            TimeSpan ts2 = new TimeSpan(result.Days, result.Hours, result.Minutes, result.Seconds, 0);
+            TimeSpan estimate = new TimeSpan(remaining.Days, remaining.Hours, remaining.Minutes, remaining.Seconds, 0);
 
             // A zero estimate clears the field rather than showing 00:00:00. Days lead as
             // 1.02:00:00.
-            if (ts2.TotalSeconds > 0)           
-                Estimated = ts2.ToString("c");
+            if (estimate.TotalSeconds > 0)           
+                Estimated = estimate.ToString("c");
                 else
                 Estimated = "";
         }
