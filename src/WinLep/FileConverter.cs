@@ -211,7 +211,7 @@ namespace WinLep
             catch (System.Exception e)
             {
                 // A path that does not exist or cannot be read fails the run before any progress.
-                if (Finished != null) Finished(new FinishedInfo() { Success = (false), Message = e.Message, Progress = progress });
+                if (Finished != null) Finished(new FinishedInfo() { Success = false, Message = e.Message, Progress = progress });
                 return;
             }
             progress.FileCount = files.Length;
@@ -257,7 +257,7 @@ namespace WinLep
                     catch
                     {
                         // One folder that cannot be created aborts the whole remaining batch.
-                        if (Finished != null) Finished(new FinishedInfo() { Success = (false), Message = (StringTable.Get(1750) + targetDirectory), Progress = progress });
+                        if (Finished != null) Finished(new FinishedInfo() { Success = false, Message = StringTable.Get(1750) + targetDirectory, Progress = progress });
                         return;
                     }
                 }
@@ -296,12 +296,12 @@ namespace WinLep
             // success.
             if (failedCount == 0)
             {
-                if (Finished != null) Finished(new FinishedInfo() { Success = (true), Progress = progress });
+                if (Finished != null) Finished(new FinishedInfo() { Success = true, Progress = progress });
                 return;
             }
             else
             {
-                if (Finished != null) Finished(new FinishedInfo() { Success = (false), Message = failedFiles, Progress = progress });
+                if (Finished != null) Finished(new FinishedInfo() { Success = false, Message = failedFiles, Progress = progress });
             }
         }
     }
