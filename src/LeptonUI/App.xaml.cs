@@ -118,11 +118,11 @@ namespace LeptonUI
 
             try
             {
-                string appStartupPath = Path.Combine(Path.GetTempPath(), StringTable.Get(1706));
-                if (Directory.Exists(appStartupPath))
+                string tempFolder = Path.Combine(Path.GetTempPath(), StringTable.Get(1706));
+                if (Directory.Exists(tempFolder))
                 {
                     // Deletes recursively; any failure is swallowed so exit still completes.
-                    Directory.Delete(appStartupPath, true);
+                    Directory.Delete(tempFolder, true);
                 }
             }
             catch

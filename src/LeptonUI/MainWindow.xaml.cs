@@ -165,13 +165,13 @@ namespace LeptonUI
 
         //批量压缩和批量解压
 
-        private void CompressOrDecompressFolder(bool IsCompress)
+        private void CompressOrDecompressFolder(bool isCompress)
         {
-            var loader = ServiceLocator.Current.GetInstance<ViewModel.MainViewModel>();
+            var viewModel = ServiceLocator.Current.GetInstance<ViewModel.MainViewModel>();
             var compressInfo = new WindowsConfigCompressViewModel();
 
-            compressInfo.OperationIsCompress = IsCompress;
-            var fileName = loader.GetCurrentFile();
+            compressInfo.OperationIsCompress = isCompress;
+            var fileName = viewModel.GetCurrentFile();
             // With no current file, source and target keep the view model defaults.
             if (fileName.Length > 0)
             {
@@ -197,20 +197,20 @@ namespace LeptonUI
         //放大
         private void OnSize(object sender, RoutedEventArgs e)
         {
-            var m = GetMainPanel();
+            var panel = GetMainPanel();
             // Toggles between FitPage and ActualSize. With no page shown there is nothing to size.
-            if (m == null)
+            if (panel == null)
             {
                 return;
             }
 
-            if (m.IsZoomMode_FitPage)
+            if (panel.IsZoomMode_FitPage)
             {
-                m.ZoomMode = ZoomBoxPanel.eZoomMode.ActualSize;
+                panel.ZoomMode = ZoomBoxPanel.eZoomMode.ActualSize;
             }
             else
             {
-                m.ZoomMode = ZoomBoxPanel.eZoomMode.FitPage;
+                panel.ZoomMode = ZoomBoxPanel.eZoomMode.FitPage;
             }
         }
 
@@ -266,10 +266,10 @@ namespace LeptonUI
         private void flipView1_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
         {
             // Each newly shown page starts at FitPage; a page not laid out yet starts there anyway.
-            var m = GetMainPanel();
-            if (m != null)
+            var panel = GetMainPanel();
+            if (panel != null)
             {
-                m.ZoomMode = ZoomBoxPanel.eZoomMode.FitPage;
+                panel.ZoomMode = ZoomBoxPanel.eZoomMode.FitPage;
             }
 
             DoError();
@@ -370,8 +370,8 @@ namespace LeptonUI
                     var ext = Path.GetExtension(file).ToLower();
                     if (ext == ".jpg" || ext == ".lep")
                     {
-                        var t = ServiceLocator.Current.GetInstance<ViewModel.MainViewModel>();
-                        t.OpenFile(file);
+                        var viewModel = ServiceLocator.Current.GetInstance<ViewModel.MainViewModel>();
+                        viewModel.OpenFile(file);
                         DoError();
                     }
                 }

@@ -17,10 +17,10 @@ namespace LeptonUI
 		private string originalFile;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public MyImage(string a)
+		public MyImage(string file)
 		{
 			Bootstrap.Initialize();
-			originalFile = a;
+			originalFile = file;
 		}
 		public string OriginalFile
 		{
